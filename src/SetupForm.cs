@@ -31,7 +31,7 @@ namespace Idee.Setup
             Padding = new Padding(18);
 
             // If the icon cannot be read from the executable, the form keeps its default icon.
-            try { Icon = Icon.ExtractAssociatedIcon(Environment.ProcessPath!); } catch { }
+            try { Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath); } catch { }
 
             var kop = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Top, WrapContents = false };
             var logo = new PictureBox
@@ -183,6 +183,12 @@ namespace Idee.Setup
                                     MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Close();
             };
+        }
+
+        // Mono lacks Control.LogicalToDeviceUnits: scales from 96 dpi to the screen's dpi.
+        private new int LogicalToDeviceUnits(int waarde)
+        {
+            using (var g = Graphics.FromHwnd(IntPtr.Zero)) return (int)Math.Round(waarde * g.DpiX / 96);
         }
     }
 }
