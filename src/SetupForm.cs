@@ -143,15 +143,17 @@ namespace Idee.Setup
                 Uitkomst = u;
 
                 // The running-process list is checked first, so the question only appears when
-                // there is something to close.
-                if (u == 2 && Installatie.Draaiend().Count > 0 &&
+                // there is something to close; the looked-up processes are disposed after counting.
+                var open = u == 2 ? Installatie.Draaiend() : new List<Process>();
+                open.ForEach(p => p.Dispose());
+                if (open.Count > 0 &&
                     MessageBox.Show(this, "Idee is nog open. Afsluiten en doorgaan?" +
                                           "\n\nNiet-opgeslagen tabbladen blijven bewaard.",
                                     Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
                     // Draaiend is called again to get a fresh list. Each process is asked to close
                     // its main window and given up to 8 seconds before it is killed; errors are
-                    // swallowed so one process cannot stop the rest.
+                    // swallowed so one process cannot stop the rest, and each is disposed afterwards.
                     foreach (var p in Installatie.Draaiend())
                     {
                         try
@@ -161,6 +163,7 @@ namespace Idee.Setup
                             if (!p.HasExited) p.Kill();
                         }
                         catch { }
+                        finally { p.Dispose(); }
                     }
                     u = Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 1, out soort);
                 }
