@@ -21,7 +21,7 @@ namespace Idee.Setup
         }
 
         // Tries the copy n times, a second apart, while files are in use.
-        public static int Voer(bool bureaublad, bool verkenner, int n, out string soort)
+        public static int Voer(bool bureaublad, bool verkenner, int n, out string melding)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace Idee.Setup
                     catch (IOException) when (poging < n) { Thread.Sleep(1000); }
                     catch (IOException)
                     {
-                        soort = "Idee is nog open; de bestanden in " + Installatie.Map + " zijn in gebruik";
+                        melding = "Idee is nog open; de bestanden in " + Installatie.Map + " zijn in gebruik";
                         return 2;
                     }
                 }
@@ -63,12 +63,12 @@ namespace Idee.Setup
                 }
 
                 Registry.SetValue(@"HKEY_CURRENT_USER\Software\Idee", "Versie", Versie);
-                soort = update ? "Idee is bijgewerkt" : "Idee is geïnstalleerd";
+                melding = update ? "Idee is bijgewerkt" : "Idee is geïnstalleerd";
                 return 0;
             }
             catch (Exception e)
             {
-                soort = e.Message;
+                melding = e.Message;
                 return 1;
             }
         }

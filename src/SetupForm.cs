@@ -136,9 +136,9 @@ namespace Idee.Setup
                 // or a cancel during the run.
                 ok.Enabled = annuleer.Enabled = false;
                 UseWaitCursor = true;
-                // The first attempt passes 5 and the retry below passes 1; soort receives the
+                // The first attempt passes 5 and the retry below passes 1; melding receives the
                 // message text shown afterwards.
-                var u = Program.Voer(bureaublad.Checked, verkenner.Checked, 5, out var soort);
+                var u = Program.Voer(bureaublad.Checked, verkenner.Checked, 5, out var melding);
                 UseWaitCursor = false;
                 Uitkomst = u;
 
@@ -165,14 +165,14 @@ namespace Idee.Setup
                         catch { }
                         finally { p.Dispose(); }
                     }
-                    u = Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 1, out soort);
+                    u = Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 1, out melding);
                 }
 
-                // On any non-zero result the warning shows soort, the buttons are enabled again
+                // On any non-zero result the warning shows melding, the buttons are enabled again
                 // and the form stays open.
                 if (u != 0)
                 {
-                    MessageBox.Show(this, soort, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(this, melding, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     ok.Enabled = annuleer.Enabled = true;
                     return;
                 }
@@ -182,7 +182,7 @@ namespace Idee.Setup
                 if (start.Checked)
                     Process.Start(new ProcessStartInfo(Installatie.Exe) { UseShellExecute = true });
                 else
-                    MessageBox.Show(this, soort + ".\n\nJe vindt Idee in het Startmenu.", Text,
+                    MessageBox.Show(this, melding + ".\n\nJe vindt Idee in het Startmenu.", Text,
                                     MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Close();
             };

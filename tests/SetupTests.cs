@@ -22,8 +22,8 @@ namespace Idee.Setup.Tests
         public void NieuweInstallatie()
         {
             Assert.That(((Button)new SetupForm("1.0.0").AcceptButton).Text, Is.EqualTo("Installeren"));
-            Assert.That(Program.Voer(true, true, 5, out var soort), Is.EqualTo(0));
-            Assert.That(soort, Is.EqualTo("Idee is geïnstalleerd"));
+            Assert.That(Program.Voer(true, true, 5, out var melding), Is.EqualTo(0));
+            Assert.That(melding, Is.EqualTo("Idee is geïnstalleerd"));
             Assert.That(Installatie.IsGeinstalleerd && Installatie.HeeftBureaubladLink && Installatie.VerkennerStaatAan);
             Assert.That(Installatie.GeinstalleerdeVersie, Is.EqualTo(Program.Versie));
         }
@@ -32,8 +32,8 @@ namespace Idee.Setup.Tests
         public void Bijwerken()
         {
             Assert.That(((Button)new SetupForm("1.0.0").AcceptButton).Text, Is.EqualTo("Bijwerken"));
-            Assert.That(Program.Voer(false, false, 5, out var soort), Is.EqualTo(0));
-            Assert.That(soort, Is.EqualTo("Idee is bijgewerkt"));
+            Assert.That(Program.Voer(false, false, 5, out var melding), Is.EqualTo(0));
+            Assert.That(melding, Is.EqualTo("Idee is bijgewerkt"));
             Assert.That(Installatie.HeeftBureaubladLink || Installatie.VerkennerStaatAan, Is.False);
         }
 
@@ -55,8 +55,8 @@ namespace Idee.Setup.Tests
         {
             Directory.Delete(Installatie.Map, true);
             File.WriteAllText(Installatie.Map, "");
-            Assert.That(Program.Voer(false, false, 5, out var soort), Is.EqualTo(1));
-            Assert.That(soort, Does.Contain(Installatie.Map));
+            Assert.That(Program.Voer(false, false, 5, out var melding), Is.EqualTo(1));
+            Assert.That(melding, Does.Contain(Installatie.Map));
         }
     }
 }
