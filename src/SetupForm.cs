@@ -138,13 +138,12 @@ namespace Idee.Setup
                 UseWaitCursor = true;
                 // The first attempt passes 5 and the retry below passes 1; melding receives the
                 // message text shown afterwards.
-                var u = Program.Voer(bureaublad.Checked, verkenner.Checked, 5, out var melding);
+                Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 5, out var melding);
                 UseWaitCursor = false;
-                Uitkomst = u;
 
                 // The running-process list is checked first, so the question only appears when
                 // there is something to close; the looked-up processes are disposed after counting.
-                var open = u == 2 ? Installatie.Draaiend() : new List<Process>();
+                var open = Uitkomst == 2 ? Installatie.Draaiend() : new List<Process>();
                 open.ForEach(p => p.Dispose());
                 if (open.Count > 0 &&
                     MessageBox.Show(this, "Idee is nog open. Afsluiten en doorgaan?" +
@@ -165,12 +164,12 @@ namespace Idee.Setup
                         catch { }
                         finally { p.Dispose(); }
                     }
-                    u = Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 1, out melding);
+                    Uitkomst = Program.Voer(bureaublad.Checked, verkenner.Checked, 1, out melding);
                 }
 
                 // On any non-zero result the warning shows melding, the buttons are enabled again
                 // and the form stays open.
-                if (u != 0)
+                if (Uitkomst != 0)
                 {
                     MessageBox.Show(this, melding, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     ok.Enabled = annuleer.Enabled = true;
